@@ -121,8 +121,8 @@ public class BoostTutorialPanel : MonoBehaviour
         cycleStartTime = Time.time;
         currentLeftIndex = 0;
         currentRightIndex = 0;
-        leftHand.setEnabled(value: true);
-        rightHand.setEnabled(value: true);
+        leftHand.setEnabled(true);
+        rightHand.setEnabled(true);
     }
 
     private void Start()

@@ -495,7 +495,7 @@ public class EndlessChopperLevel : ChopperLevel
     {
         // Worst or wrong results leave the chopper speed unchanged, but the camera still updates
         // below.
-        if ((PlayerResult)currentPointResult == PlayerResult.WORST || (PlayerResult)currentPointResult == PlayerResult.WRONG)
+        if ((PlayerResult)(int)currentPointResult == PlayerResult.WORST || (PlayerResult)(int)currentPointResult == PlayerResult.WRONG)
         {
             //do not do anythhing
         }

@@ -337,6 +337,7 @@ public class GameEngine : MonoBehaviour, MPUpdateListener
 		guiController.showInAppsButtons (false, true);
 		gameManager.initInApps (new OnActionDone(inAppsReady));
 		initAds ();
+		setAntiCheat ();
 		
 		if (!gameManager.adsActive)
 		{
@@ -387,14 +388,14 @@ public class GameEngine : MonoBehaviour, MPUpdateListener
 	}
 	
 	/// <summary>
-	/// Ad callback. With no video state set, index 1 pays 100 coins and then always skips the
-	/// level; a rewarded skip and a plain reward share this path. videoState is never reset here,
-	/// so WATCH_TO_SKIP also lands in no branch.
+	/// Ad callback. With no video state set or WATCH_TO_SKIP, index 1 pays 100 coins and then the
+	/// level is always skipped; a rewarded skip and a plain reward share this path. videoState is
+	/// never reset here.
 	/// </summary>
 	protected void onVideoCompleted(int index)
 	{
 		Debug.Log ("Video watched!");
-		if (videoState == VideoState.NONE)
+		if (videoState == VideoState.NONE || videoState == VideoState.WATCH_TO_SKIP)
 		{
 			if (index == 1)
 			{
@@ -637,7 +638,7 @@ public class GameEngine : MonoBehaviour, MPUpdateListener
 
 	protected bool isInGame()
 	{
-		return currentState == GameState.PLAYING || currentState == GameState.WAITING_FOR_START;
+		return currentState == GameState.PLAYING || currentState == GameState.WAITING_FOR_START || currentState == GameState.COUNTING;
 	}
 	
 	protected void handleEnvironment(bool waiting)
@@ -900,9 +901,9 @@ public class GameEngine : MonoBehaviour, MPUpdateListener
 		guiController.hideCurrentPanel ();
 		string hostId = multiplayerController.getHostId ();
         // Both players hash the same host id and use it as the seed, so procedural parts of the
-        // level match on both sides. The seed must be set before initCurrentLevel builds the
-        // level.
-        int seedVal = hostId.GetHashCode();
+        // level match on both sides. string.GetHashCode differs between processes, so the hash is
+        // computed here. The seed must be set before initCurrentLevel builds the level.
+        int seedVal = System.Linq.Enumerable.Aggregate(hostId, 0, (h, c) => h * 31 + c);
         UnityEngine.Random.seed = seedVal;
         guiController.showBackFromMultiplayer();
 		setMultiplayerMode ();
@@ -1334,7 +1335,7 @@ public class GameEngine : MonoBehaviour, MPUpdateListener
 	
 	protected void sendCurrentPointResult(string tableId, int res)
 	{
-
+		LeaderboardsAccessor.submitScore(tableId, res);
 	}
 
 	protected int getStarsNumber(float time)

@@ -1,0 +1,8 @@
+public enum AchievementId {
+	LEVELS10,
+	LEVELS20,
+	LEVELS40,
+	LEVELS52,
+	ALL_3_STARS,
+	ALL_CHOPPERS
+}

@@ -1,0 +1,7 @@
+public enum Direction {
+	NONE,
+	LEFT,
+	RIGHT,
+	UP,
+	DOWN
+}
