@@ -117,7 +117,8 @@ public class Driver
 	/// </summary>
 	public static void press(string name, string method = null)
 	{
-		GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+		GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name)
+			?? UnityEngine.Object.FindObjectsOfType<SelectLevelButton>().FirstOrDefault(b => "level" + b.buttonLabel.Text == name)?.gameObject;
 		if (method != null)
 		{
 			if (target == null)
@@ -153,7 +154,7 @@ public class Driver
 		}
 		GUIController gui = GameEngine.getInstance().guiController;
 		text.AppendLine("money: " + gui.moneyLabel.Text);
-		var sounds = UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying).Select(a => a.name + " plays " + a.clip.name);
+		var sounds = UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying && a.clip != null).Select(a => a.name + " plays " + a.clip.name);
 		text.AppendLine("sounds: " + string.Join(", ", sounds));
 		Vector3 spot = GameEngine.getInstance().mainMenuChopper.position;
 		GameObject menuChopper = UnityEngine.Object.FindObjectsOfType<RotorScale>().Select(r => r.transform.parent.parent).FirstOrDefault(c => c != null && c.parent == null && c.position == spot)?.gameObject;

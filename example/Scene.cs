@@ -199,6 +199,7 @@ public static class Scene
 		level.levelTitle = number == 1 ? "EASY TAKE OFF" : "HIGHER GROUND";
 		level.hint = number == 1 ? "HOLD RIGHT TO FLY" : "LAND ON THE FAR PAD";
 		level.levelKey = "level" + number;
+		level.music = clip("level music");
 		level.iosLeaderboard = "level" + number + "_time";
 		level.victimsToCollect = 2;
 		level.initialLanding = landing("Start pad", t, -6, -3);
@@ -241,6 +242,7 @@ public static class Scene
 		level.levelTitle = race ? "RACE" : "ENDLESS";
 		level.hint = race ? "FIRST TO 3 FLAGS WINS" : "RESCUE AS MANY AS YOU CAN";
 		level.levelKey = name;
+		level.music = clip(race ? "race music" : "endless music");
 		level.victimsToCollect = toCollect;
 		level.cameraFollow = false;
 		level.landings = race ? new[] { landing("Left pad", t, -4, -3), landing("Right pad", t, 4, -3) } : new[] { landing("Pad", t, 0, -3) };

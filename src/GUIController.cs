@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The game's screens. At most one panel is current: showing a screen dismisses the previous one.
-/// Settings, shop, store, level title, in-play results, tutorials and the race's back button are
-/// overlays with their own hide calls. The AudioSource on this object plays the music.
+/// Settings, shop, store, in-play results, tutorials and the race's back button are overlays with
+/// their own hide calls. The AudioSource on this object plays the music.
 /// </summary>
 public class GUIController : MonoBehaviour {
 
@@ -236,17 +236,19 @@ public class GUIController : MonoBehaviour {
 		hintLabel.Text = hint;
 		setStars(titleStars, stars);
 		coins.SetActive(showCoins);
-		titlePanel.BringIn();
+		showPanel(titlePanel);
 		int version = ++titleVersion;
 		schedule(seconds, () => {
 			if (version == titleVersion) {
-				titlePanel.Dismiss();
+				hideMessage();
 			}
 		});
 	}
 
 	public void hideMessage() {
-		titlePanel.Dismiss();
+		if (currentPanel == titlePanel) {
+			hideCurrentPanel();
+		}
 	}
 
 	public void showResults(bool points, bool time, bool multiplayer) {

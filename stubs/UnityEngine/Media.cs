@@ -11,11 +11,22 @@ namespace UnityEngine
 
 	public sealed class AudioSource : Behaviour
 	{
-		public AudioClip clip;
+		AudioClip current;
 		public float pitch = 1;
 		public bool loop;
 
 		public bool isPlaying { get; private set; }
+
+		/// <summary>Another clip stops what is playing.</summary>
+		public AudioClip clip
+		{
+			get { return current; }
+			set
+			{
+				isPlaying &= value == current;
+				current = value;
+			}
+		}
 
 		public void Play() { isPlaying = clip != null; }
 		public void Stop() { isPlaying = false; }
