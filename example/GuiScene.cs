@@ -133,7 +133,6 @@ public static class GuiScene {
 		LevelsToSelect levels = gui.levelsToSelect = engine.levelsSelectHandler = p.gameObject.AddComponent<LevelsToSelect>();
 		levels.scrolledObject = node(p, "Map").transform;
 		levels.sides = new Transform[] { node(levels.scrolledObject, "LeftSide").transform, node(levels.scrolledObject, "RightSide").transform };
-		levels.levelsPositions = new Transform[0];
 		levels.flyingObject = add<MoveLocal>(levels.scrolledObject, "FlyingChopper");
 		levels.mapChopperParent = add<MapChopper>(levels.flyingObject.transform, "MapChopper").transform;
 		levels.singleButtonPrefab = levelButton(prefabs);

@@ -138,7 +138,7 @@ public static class Scene
 	}
 
 	/// <summary>A rock on layer 8 with its people on top, as a DynamicMountain; pivot on the top.</summary>
-	static DynamicMountain mountain(string name, Transform parent, float x, float y, GameObject person, float width, int people)
+	static DynamicMountain mountain(string name, Transform parent, float x, float y, GameObject person, float width, int people, float spotX = 0)
 	{
 		var result = make<DynamicMountain>(name, parent, x, y);
 		if (width > 0)
@@ -148,7 +148,7 @@ public static class Scene
 		result.victimSpawnPoint = make("Top", result.transform).transform;
 		result.bottomPoint = result.basePoint = make("Bottom", result.transform, 0, -1).transform;
 		result.victimPrefabs = new[] { person };
-		result.victimLocations = new[] { make("Spot", result.transform, width > 0 ? -width / 2 - 0.2f : 0, 0.35f).transform };
+		result.victimLocations = new[] { make("Spot", result.transform, spotX, 0.35f).transform };
 		result.initialVictimsNumber = people;
 		return result;
 	}
@@ -205,7 +205,7 @@ public static class Scene
 		level.initialLanding = landing("Start pad", t, -6, -3);
 		level.destLanding = landing("Goal pad", t, 1, -3);
 		level.landings = new[] { level.initialLanding, level.destLanding };
-		level.initialDynamicMountains = new[] { mountain("Hill", t, -3.9f, -1.7f, person, 0.8f, 1), mountain("Ledge", t, -3, -0.2f, person, 0, 1) };
+		level.initialDynamicMountains = new[] { mountain("Hill", t, -3.9f, -1.7f, person, 0.8f, 1, -0.6f), mountain("Ledge", t, -3, -0.2f, person, 0, 1) };
 		level.initialElementToHiglight = level.initialDynamicMountains[0].transform;
 		level.removeMountainPosition = make("Remove below", t, 0, -20).transform;
 		box(make("Cliff", t, 0.5f, 4), 1, 4, GameEngine.OBSTACLE_LAYER);
@@ -245,9 +245,13 @@ public static class Scene
 		level.music = clip(race ? "race music" : "endless music");
 		level.victimsToCollect = toCollect;
 		level.cameraFollow = false;
-		level.landings = race ? new[] { landing("Left pad", t, -4, -3), landing("Right pad", t, 4, -3) } : new[] { landing("Pad", t, 0, -3) };
+		level.landings = race ? new[] { landing("Left pad", t, -3, -3), landing("Right pad", t, 3, -3) } : new[] { landing("Pad", t, 0, -3) };
 		level.initialLanding = level.landings[0];
-		level.mountainsPrefabs = new[] { mountain(name + " mountain", prefabs, 0, 0, victim, race ? 0 : 0.8f, 0) };
+		// The people stand on the inner side of each rock, toward the middle.
+		level.mountainsPrefabs = race ? new[] { mountain("Flag post", prefabs, 0, 0, victim, 0, 0) }
+			: new[] { mountain("Left mountain", prefabs, 0, 0, victim, 0.8f, 0, 0.6f), mountain("Right mountain", prefabs, 0, 0, victim, 0.8f, 0, -0.6f) };
+		level.mountainsPrefabs[0].sideSupported = new[] { true, race };
+		level.mountainsPrefabs[level.mountainsPrefabs.Length - 1].sideSupported = new[] { race, true };
 		level.mountainSpawners = new[] { side("Left side", t, race ? 0 : -2.5f), side("Right side", t, race ? 0 : 2.5f) };
 		level.baseFirstSpawn = make("First spawn", t, 0, -2.15f).transform;
 		level.minYMargin = level.maxYMargin = 1;

@@ -50,6 +50,32 @@ public sealed class Play : IDisposable
 		return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
 	}
 
+	/// <summary>
+	/// Flies the player's chopper with the arrow keys, as a player would, toward the lowest person it
+	/// can still collect, until the level has the given points or the time is up.
+	/// </summary>
+	public void collect(int points, float seconds = 30)
+	{
+		ChopperLevel level = UnityEngine.Object.FindObjectsOfType<ChopperLevel>()[0];
+		for (int i = 0; i < seconds * 60 && level.getCurrentPoints() < points && engine.currentChopper != null; i++)
+		{
+			Chopper chopper = engine.currentChopper;
+			Victim next = UnityEngine.Object.FindObjectsOfType<Victim>().Where(v => v.canBeCollected(chopper)).OrderBy(v => v.transform.position.y).FirstOrDefault();
+			if (next == null)
+			{
+				break;
+			}
+			Vector3 d = next.transform.position - chopper.transform.position;
+			bool right = d.x >= 0, facingRight = (int)chopper.getCurrentState() >= (int)ChopperState.FLY_RIGHT;
+			Input.SetKey(right ? KeyCode.RightArrow : KeyCode.LeftArrow, d.y > 0 || facingRight != right);
+			Input.SetKey(right ? KeyCode.LeftArrow : KeyCode.RightArrow, false);
+			driver.frame();
+		}
+		Input.SetKey(KeyCode.RightArrow, false);
+		Input.SetKey(KeyCode.LeftArrow, false);
+		driver.frame();
+	}
+
 	public void Dispose()
 	{
 		Console.SetOut(console);
