@@ -24,7 +24,10 @@ namespace UnityEngine
 		/// <summary>A fresh engine: no objects, time 0, progress kept in the file at prefsPath.</summary>
 		public static void Reset(string prefsPath)
 		{
-			objects = new List<GameObject>();
+			foreach (GameObject old in objects.ToList())
+			{
+				markTree(old);
+			}
 			coroutines.Clear();
 			destroys.Clear();
 			touching.Clear();
