@@ -167,6 +167,14 @@ public class Driver
 		if (chopper != null && level != null)
 		{
 			text.AppendLine("chopper " + chopper.name + " at " + chopper.transform.position + " " + chopper.getCurrentState() + ", points " + level.getCurrentPoints() + "/" + level.getDestPoints());
+			foreach (Chopper other in UnityEngine.Object.FindObjectsOfType<Chopper>().Where(c => c != chopper))
+			{
+				text.AppendLine("other chopper " + other.name + " at " + other.transform.position + " " + other.getCurrentState());
+			}
+			// People still to collect; a flag stays up and shows the colours that took it.
+			var people = UnityEngine.Object.FindObjectsOfType<Victim>().Select(v => (v is Flag ? "flag " : "person ") + v.transform.position
+				+ (v is Flag f ? string.Concat(Enumerable.Range(0, 2).Where(i => f.flags[i].color.g < 1).Select(i => " " + (PlayerColor)i)) : ""));
+			text.AppendLine("people: " + string.Join(", ", people));
 		}
 		return text.ToString().TrimEnd();
 	}

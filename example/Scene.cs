@@ -211,6 +211,10 @@ public static class Scene
 		box(make("Cliff", t, 0.5f, 4), 1, 4, GameEngine.OBSTACLE_LAYER);
 		water<Transform>(t, level);
 		level.dynamicSpawners = new[] { spawner("Clouds", t, 3.5f, mover("Cloud", 0).gameObject, Direction.RIGHT) };
+		if (number == 2)
+		{
+			machinery(level);
+		}
 		return level.gameObject;
 	}
 
@@ -287,5 +291,40 @@ public static class Scene
 		rockets.spawner = spawner("Rockets", bottom.transform, 1, mover("Rocket", GameEngine.OBSTACLE_LAYER).gameObject, Direction.LEFT);
 		level.specialsEmitters = new SpecialObstacleEmiter[] { planes, rockets };
 		return level.gameObject;
+	}
+
+	/// <summary>
+	/// Level 2's machinery, right of the goal pad: a swinging pump arm with its line and bucket, a
+	/// blinking barrier, a steam vent, and a windmill that turns the other way after the first rescue.
+	/// </summary>
+	static void machinery(StarsLevel level)
+	{
+		Transform t = level.transform;
+		var pump = make<Pump>("Pump", t, 6, 1);
+		pump.toRotateTransform = make("Arm", pump.transform).transform;
+		pump.minZRot = -30;
+		pump.maxZRot = 30;
+		Transform tip = make("Tip", pump.toRotateTransform, 1.5f, 0).transform;
+		make<PumpLine>("Line", t, 7.5f, 0).relativeTransform = tip;
+		make<PlaceObject>("Bucket", t).relativeTransform = tip;
+
+		var barrier = make<GameObjectSwitcher>("Barrier switch", t, 4, 3);
+		barrier.gameObj = make("Barrier", barrier.transform);
+		box(barrier.gameObj, 0.2f, 2, GameEngine.OBSTACLE_LAYER);
+
+		var vent = make<ParticleSwitcher>("Steam vent", t, 7, -3);
+		vent.gameObject.AddComponent<AudioSource>();
+		vent.particleSystem = make<ParticleSystem>("Steam", vent.transform, 0, 1);
+		vent.particleAudio = clip("steam");
+		vent.colliderObject = make("Steam cloud", vent.transform, 0, 1);
+		box(vent.colliderObject, 0.6f, 2, GameEngine.OBSTACLE_LAYER);
+		vent.switchTimeout = 2;
+
+		var windmill = make<RotateRotor>("Windmill", t, 4, -2);
+		make<ConstantLocalZ>("Blades", windmill.transform);
+		var turn = make<RotorChangeDirectionAction>("Turn windmill", t);
+		turn.rotor = windmill;
+		turn.pointsForAction = 1;
+		level.actions = new CollectedAction[] { turn };
 	}
 }
