@@ -112,8 +112,8 @@ public class Driver
 	}
 
 	/// <summary>
-	/// A UI button by name: a UIButton3D on an active object of that name, or a method that the
-	/// scene's button sends with SendMessage to the named object (to GameEngine when no object is named).
+	/// A UI button by name: a UIButton3D on an active object of that name (or a level button with
+	/// that number), or a method that the scene's button sends with SendMessage to the named object.
 	/// </summary>
 	public static void press(string name, string method = null)
 	{
@@ -133,7 +133,7 @@ public class Driver
 		}
 		else
 		{
-			GameEngine.getInstance().gameObject.SendMessage(name);
+			throw new ArgumentException("no button " + name + " on the screen");
 		}
 	}
 

@@ -24,7 +24,7 @@ public static class GuiScene {
 		engine.tapToPlay = label(p, "TapToPlay", "TAP TO PLAY").gameObject;
 		gui.removeAdsButton = button(p, "removeAds");
 		gui.removeAdsLabel = label(p, "RemoveAdsMessage");
-		gui.notificationSign = node(p, "InboxSign");
+		gui.notificationSign = label(p, "InboxSign", "NEW INVITATION").gameObject;
 		gui.notificationSign.SetActive(false);
 
 		p = panel(root, "SelectMode", out gui.selectModePanel);

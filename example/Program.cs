@@ -31,6 +31,7 @@ public static class Program
 
 		Scene.load(prefs);
 		var driver = new Driver(true);
+		driver.frame();
 		var lines = new BlockingCollection<string>();
 		new Thread(() => {
 			string line;

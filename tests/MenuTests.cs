@@ -176,7 +176,7 @@ public class MenuTests
 			Assert.Equal(0, Time.timeScale);
 			play.run("hold p", "hold right 0.3");
 			Assert.NotEqual(before, play.engine.currentChopper.transform.position);
-			play.run("button backToMainMenu", "wait 1");
+			play.run("hold left 0.8", "wait 3", "button backToMainMenu", "wait 1");
 			Assert.False(EngineHost.quitRequested);
 			play.run("hold escape");
 			Assert.True(EngineHost.quitRequested);

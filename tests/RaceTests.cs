@@ -54,7 +54,8 @@ public class RaceTests : IDisposable
 	/// <summary>Runs frames (with a little real time for the service) until the condition holds.</summary>
 	void until(Func<bool> condition)
 	{
-		for (int i = 0; i < 500 && !condition(); i++)
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (clock.Elapsed.TotalSeconds < 5 && !condition())
 		{
 			Thread.Sleep(2);
 			play.driver.frame();
@@ -97,7 +98,9 @@ public class RaceTests : IDisposable
 		until(() => play.run().Contains("[OpponentRefused]"));
 		Assert.Null(play.engine.currentChopper);
 
-		play.run("button backFromConfirmToGame", "button quickRace");
+		play.run("button backFromConfirmToGame", "button backFromMultiplayer", "wait 1", "button playMultiplayer");
+		until(() => play.run().Contains("[Connected]"));
+		play.run("button quickRace");
 		rival.controller.startMatchMaking(true);
 		until(() => play.run().Contains("[Counting]"));
 		Assert.NotNull(play.field<Chopper>(play.engine, "opponentChopper"));

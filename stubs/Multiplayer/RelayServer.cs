@@ -26,6 +26,7 @@ namespace RealtimeMultiplayer
 		readonly TcpListener listener;
 		readonly List<Peer> peers = new List<Peer>();
 		Peer waiting;
+		const int roomSetupMilliseconds = 1500;
 		int lastId;
 
 		// Port 0 takes any free port; Port tells which once started.
@@ -146,8 +147,17 @@ namespace RealtimeMultiplayer
 			}
 			a.partner = b;
 			b.partner = a;
-			send(a, "ROOM " + b.id + " " + b.name);
-			send(b, "ROOM " + a.id + " " + a.name);
+			// The room is ready once its players have connected to each other, which takes a moment.
+			System.Threading.Tasks.Task.Delay(roomSetupMilliseconds).ContinueWith(_ => {
+				lock (peers)
+				{
+					if (a.partner == b)
+					{
+						send(a, "ROOM " + b.id + " " + b.name);
+						send(b, "ROOM " + a.id + " " + a.name);
+					}
+				}
+			});
 		}
 
 		void leave(Peer p)

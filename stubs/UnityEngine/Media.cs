@@ -35,11 +35,10 @@ namespace UnityEngine
 	public sealed class ParticleSystem : Component
 	{
 		public bool enableEmission = true;
+		bool playing;
 
-		public bool isPlaying { get; private set; }
-
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { playing = true; }
+		public void Stop() { playing = false; }
 	}
 
 	public sealed class ParticleEmitter : Component
