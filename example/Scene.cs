@@ -17,7 +17,7 @@ public static class Scene
 	{
 		EngineHost.Reset(prefsPath);
 		EngineHost.Load(build);
-		return GameEngine.getInstance() ?? Object.FindObjectsOfType<GameEngine>()[0];
+		return GameEngine.getInstance();
 	}
 
 	static GameObject make(string name, Transform parent = null, float x = 0, float y = 0)

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -76,9 +75,7 @@ public class ChapterTests
 	[Fact]
 	public void aChopperWithTwoLivesGoesOnAfterTheFirstHit()
 	{
-		string prefs = Path.GetTempFileName();
-		File.WriteAllLines(prefs, new[] { "chopper_1\t1", "currentChopper\t1" });
-		using (var play = new Play(prefs))
+		using (var play = Play.withProgress("chopper_1\t1", "currentChopper\t1"))
 		{
 			startLevel1(play);
 			string hit = play.run("hold right 3");

@@ -1,4 +1,3 @@
-using System.IO;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Xunit;
@@ -6,17 +5,10 @@ using Xunit;
 /// <summary>The shop, settings, the store, ads, leaderboards, sharing, progress, anti-cheat, pause and quit.</summary>
 public class MenuTests
 {
-	static Play withProgress(params string[] prefs)
-	{
-		string file = Path.GetTempFileName();
-		File.WriteAllLines(file, prefs);
-		return new Play(file);
-	}
-
 	[Fact]
 	public void shopBuysAChopperWithCoinsRefusesWithoutThemAndSelects()
 	{
-		using (var play = withProgress("money\t200"))
+		using (var play = Play.withProgress("money\t200"))
 		{
 			play.run("button showShop", "wait 0.5");
 			string bought = play.run("button Circle1 buyChopper", "wait 1");
@@ -98,7 +90,7 @@ public class MenuTests
 	[Fact]
 	public void leaderboardsAndAchievementsAreReportedAndShown()
 	{
-		using (var play = withProgress("stars_0\t3", "stars_1\t3"))
+		using (var play = Play.withProgress("stars_0\t3", "stars_1\t3"))
 		{
 			ChapterTests.winLevel1(play);
 			play.run("button backToMainMenu", "wait 1", "button playEndless", "wait 1");

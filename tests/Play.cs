@@ -27,6 +27,14 @@ public sealed class Play : IDisposable
 		driver.frame();
 	}
 
+	/// <summary>A fresh scene whose progress file starts with these PlayerPrefs lines (key, tab, value).</summary>
+	public static Play withProgress(params string[] prefs)
+	{
+		string file = Path.GetTempFileName();
+		File.WriteAllLines(file, prefs);
+		return new Play(file);
+	}
+
 	/// <summary>Runs input lines as the example reads them; returns the screen after them.</summary>
 	public string run(params string[] lines)
 	{

@@ -31,15 +31,11 @@ namespace UnityEngine
 			}
 		}
 
-		public static bool HasKey(string key) { return values.ContainsKey(key); }
-
-		public static int GetInt(string key, int defaultValue = 0) { return HasKey(key) ? int.Parse(values[key], CultureInfo.InvariantCulture) : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0) { return HasKey(key) ? float.Parse(values[key], CultureInfo.InvariantCulture) : defaultValue; }
-		public static string GetString(string key, string defaultValue = "") { return HasKey(key) ? values[key] : defaultValue; }
+		public static int GetInt(string key, int defaultValue = 0) { return values.ContainsKey(key) ? int.Parse(values[key], CultureInfo.InvariantCulture) : defaultValue; }
+		public static float GetFloat(string key, float defaultValue = 0) { return values.ContainsKey(key) ? float.Parse(values[key], CultureInfo.InvariantCulture) : defaultValue; }
 
 		public static void SetInt(string key, int value) { values[key] = value.ToString(CultureInfo.InvariantCulture); }
 		public static void SetFloat(string key, float value) { values[key] = value.ToString("R", CultureInfo.InvariantCulture); }
-		public static void SetString(string key, string value) { values[key] = value.Replace('\n', ' '); }
 
 		/// <summary>Writes every value to the file.</summary>
 		public static void Save()

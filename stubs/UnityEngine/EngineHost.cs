@@ -160,11 +160,7 @@ namespace UnityEngine
 			{
 				try
 				{
-					object result = method.Invoke(target, args);
-					if (result is IEnumerator routine && target is MonoBehaviour mono)
-					{
-						mono.StartCoroutine(routine);
-					}
+					method.Invoke(target, args);
 				}
 				catch (TargetInvocationException e)
 				{

@@ -23,8 +23,6 @@ namespace UnityEngine
 
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-		public override string ToString() { return name; }
-
 		/// <summary>Copies a whole hierarchy; a component's copy is the same component on the copied object.</summary>
 		public static Object Instantiate(Object original)
 		{
@@ -80,8 +78,6 @@ namespace UnityEngine
 		{
 			get { return active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
 		}
-
-		public GameObject gameObject { get { return this; } }
 
 		public void SetActive(bool value)
 		{

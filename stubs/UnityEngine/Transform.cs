@@ -13,14 +13,14 @@ namespace UnityEngine
 		public Vector3 localScale = new Vector3(1, 1, 1);
 		internal Vector3 localEulerAngles;
 
-		Vector3 lossyScale
+		internal Vector3 worldScale
 		{
-			get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); }
+			get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.worldScale, localScale); }
 		}
 
 		public Vector3 position
 		{
-			get { return parentTransform == null ? localPosition : parentTransform.position + Vector3.Scale(parentTransform.lossyScale, localPosition); }
+			get { return parentTransform == null ? localPosition : parentTransform.position + Vector3.Scale(parentTransform.worldScale, localPosition); }
 			set
 			{
 				if (parentTransform == null)
@@ -28,14 +28,12 @@ namespace UnityEngine
 					localPosition = value;
 					return;
 				}
-				Vector3 scale = parentTransform.lossyScale, offset = value - parentTransform.position;
+				Vector3 scale = parentTransform.worldScale, offset = value - parentTransform.position;
 				localPosition = new Vector3(divide(offset.x, scale.x), divide(offset.y, scale.y), divide(offset.z, scale.z));
 			}
 		}
 
 		static float divide(float value, float by) { return by == 0 ? 0 : value / by; }
-
-		internal Vector3 worldScale { get { return lossyScale; } }
 
 		/// <summary>Each angle from 0 to 360, as in Unity.</summary>
 		public Vector3 eulerAngles
