@@ -72,7 +72,7 @@ public class Driver
 				drag(number(words[1]), number(words[2]), number(words[3]), number(words[4]), words.Length > 5 ? number(words[5]) : 0.5f);
 				break;
 			case "button":
-				press(words[1], words.Length > 2 ? words[2] : null);
+				press(string.Join(" ", words.Skip(1)));
 				frame();
 				break;
 			case "wait":
@@ -112,29 +112,30 @@ public class Driver
 	}
 
 	/// <summary>
-	/// A UI button by name: a UIButton3D on an active object of that name (or a level button with
-	/// that number), or a method that the scene's button sends with SendMessage to the named object.
+	/// A UI button by name, as a touch on the screen reaches it: a UIButton3D on a shown object of that
+	/// name (or a level button with that number). A shown child's button covers its parent's.
 	/// </summary>
-	public static void press(string name, string method = null)
+	public static void press(string name)
 	{
-		GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name)
-			?? UnityEngine.Object.FindObjectsOfType<SelectLevelButton>().FirstOrDefault(b => "level" + b.buttonLabel.Text == name)?.gameObject;
-		if (method != null)
-		{
-			if (target == null)
-			{
-				throw new ArgumentException("no button object " + name);
-			}
-			target.SendMessage(method);
-		}
-		else if (target != null && target.GetComponent<UIButton3D>() != null)
-		{
-			target.GetComponent<UIButton3D>().Press();
-		}
-		else
+		UIButton3D button = UnityEngine.Object.FindObjectsOfType<UIButton3D>().FirstOrDefault(b => b.name == name)
+			?? UnityEngine.Object.FindObjectsOfType<SelectLevelButton>().FirstOrDefault(b => "level" + b.buttonLabel.Text == name)?.button;
+		if (button == null)
 		{
 			throw new ArgumentException("no button " + name + " on the screen");
 		}
+		covering(button).Press();
+	}
+
+	static UIButton3D covering(UIButton3D button)
+	{
+		foreach (Transform child in button.transform)
+		{
+			if (child.gameObject.activeSelf && child.GetComponent<UIButton3D>() != null)
+			{
+				return covering(child.GetComponent<UIButton3D>());
+			}
+		}
+		return button;
 	}
 
 	/// <summary>

@@ -5,7 +5,8 @@ using UnityEngine;
 /// Builds the scene's GUI objects, blank, and wires them into the engine: the GUIController with its
 /// panels (inactive until shown), the chapter map with its level button prefab (under an inactive
 /// "Prefabs"), the shop with a ChopperCircle per chopper, the tutorials, tap-to-play, the highlight
-/// marker and the black cover. Each button is an object named after the GameEngine method it sends.
+/// marker and the black cover. Each button is an object named after the GameEngine method it sends;
+/// a shop circle's button selects its chopper, and its locked overlay's buys it.
 /// </summary>
 public static class GuiScene {
 
@@ -148,6 +149,10 @@ public static class GuiScene {
 			circle.chopperIndex = i;
 			circle.circleActive = node(circle.transform, "Active");
 			circle.circleDisabled = node(circle.transform, "Disabled");
+			// A touch on the circle selects its chopper; while it is locked, the overlay covers it
+			// with a button that buys it.
+			circle.gameObject.AddComponent<UIButton3D>().AddValueChangedDelegate(ui => circle.selectChopper());
+			circle.circleDisabled.AddComponent<UIButton3D>().AddValueChangedDelegate(ui => circle.buyChopper());
 		}
 		// ScrolledArea.Awake needs the fields above, and a scene runs Awake only on active objects:
 		// the map and the shop are active through the load and dismissed on the first frame.

@@ -48,6 +48,7 @@ public static class Scene
 	{
 		prefabs = make("Prefabs").transform;
 		prefabs.gameObject.SetActive(false);
+		blasts = new[] { make<ParticleSystem>("Explosion", prefabs).gameObject, make<ParticleSystem>("Splash", prefabs).gameObject };
 
 		GameObject cameraObject = make("Main Camera");
 		cameraObject.tag = "MainCamera";
@@ -110,7 +111,6 @@ public static class Scene
 
 	static GameObject chopper(string name, int price, int lives, bool boost, PlayerColor color = PlayerColor.RED)
 	{
-		blasts = blasts ?? new[] { make<ParticleSystem>("Explosion", prefabs).gameObject, make<ParticleSystem>("Splash", prefabs).gameObject };
 		var result = make<Chopper>(name, prefabs);
 		result.price = price;
 		result.lives = lives;
@@ -267,6 +267,7 @@ public static class Scene
 		level.movingCameraObjects = new[] { bottom, remove };
 		if (race)
 		{
+			level.iosLeaderboard = "race_time";
 			return level.gameObject;
 		}
 		var top = make<MovingInsideCameraObject>("Camera top", t, 0, 6);

@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The game's screens. At most one panel is current: showing a screen dismisses the previous one.
-/// Settings, shop, store, in-play results, tutorials and the race's back button are overlays with
-/// their own hide calls. The AudioSource on this object plays the music.
+/// Settings, shop, store, the level title, in-play results, tutorials and the race's back button are
+/// overlays with their own hide calls. The AudioSource on this object plays the music.
 /// </summary>
 public class GUIController : MonoBehaviour {
 
@@ -236,7 +236,7 @@ public class GUIController : MonoBehaviour {
 		hintLabel.Text = hint;
 		setStars(titleStars, stars);
 		coins.SetActive(showCoins);
-		showPanel(titlePanel);
+		titlePanel.BringIn();
 		int version = ++titleVersion;
 		schedule(seconds, () => {
 			if (version == titleVersion) {
@@ -246,9 +246,7 @@ public class GUIController : MonoBehaviour {
 	}
 
 	public void hideMessage() {
-		if (currentPanel == titlePanel) {
-			hideCurrentPanel();
-		}
+		titlePanel.Dismiss();
 	}
 
 	public void showResults(bool points, bool time, bool multiplayer) {

@@ -582,6 +582,7 @@ public class GameEngine : MonoBehaviour, MPUpdateListener
 
     void Update()
     {		
+		handleWaitForConfirmation();
 		if (isInMainMenu())
         {
 			animateTapToPlay ();
@@ -608,7 +609,6 @@ public class GameEngine : MonoBehaviour, MPUpdateListener
 		}
 		else if (isInGame())
 		{
-			handleWaitForConfirmation();
             waiting = waitingForStart();			
 			handleEnvironment (waiting);		
             handleCounting();
@@ -1709,10 +1709,11 @@ public class GameEngine : MonoBehaviour, MPUpdateListener
 	protected void handleWaitForConfirmation()
 	{
 		// Uses a fixed 30 seconds; the confirmationTimeout field is not read here.
-		// handleWaitForConfirmation only runs while in a game state.
+		// Update calls it in every state, as the question and the waiting screen pause the game.
 		if (waitingForConfirmation && (Time.time - waitingForConfirmationStart > 30f))
 		{
 			waitingForConfirmation = false;
+			dontGoTOMainMenu = true;
 			multiplayerController.leaveRoom ();
 			guiController.showOpponentRefused ();
 		}

@@ -6,20 +6,23 @@ using Xunit;
 public class MenuTests
 {
 	[Fact]
-	public void shopBuysAChopperWithCoinsRefusesWithoutThemAndSelects()
+	public void shopRefusesWithoutCoinsBuysWithThemAndSelectsOnlyAnOwnedChopper()
 	{
 		using (var play = Play.withProgress("money\t200"))
 		{
 			play.run("button showShop", "wait 0.5");
-			string bought = play.run("button Circle1 buyChopper", "wait 1");
+			string refused = play.run("button Circle2", "wait 1");
+			Assert.Contains("Circle0:owned Circle1:locked Circle2:locked", refused);
+			Assert.Contains("money: $200", refused);
+			Assert.Contains("GameEngine plays locked", refused);
+			Assert.Contains("[Shop]", refused);
+			Assert.Contains("menu chopper: Blue Bird", refused);
+			string bought = play.run("button Circle1", "wait 1");
 			Assert.Contains("Circle0:owned Circle1:owned Circle2:locked", bought);
 			Assert.Contains("money: $50", bought);
 			Assert.Contains("GameEngine plays bought", bought);
-			string refused = play.run("button Circle2 buyChopper", "wait 1");
-			Assert.Contains("Circle2:locked", refused);
-			Assert.Contains("money: $50", refused);
-			Assert.Contains("GameEngine plays locked", refused);
-			string selected = play.run("button Circle1 selectChopper", "wait 0.5");
+			Assert.Contains("menu chopper: Blue Bird", bought);
+			string selected = play.run("button Circle1", "wait 0.5");
 			Assert.DoesNotContain("[Shop]", selected);
 			Assert.Contains("menu chopper: Tough Nut", selected);
 		}
@@ -51,6 +54,7 @@ public class MenuTests
 			Assert.Contains("Message=\"OPERATION FAILED, PLEASE, TRY LATER\"", play.run("button product1"));
 			Assert.Contains("money: $0", play.run("wait 2"));
 			Assert.Contains("RemoveAdsMessage=\"TRY AGAIN LATER...\"", play.run("button backFromInApps", "button removeAds"));
+			Assert.Throws<System.ArgumentException>(() => play.run("button GameManager removeAds"));
 			Assert.True(GameManager.getGameManager().adsActive);
 
 			StoreKitBinding.paying = true;
@@ -110,12 +114,13 @@ public class MenuTests
 		using (var play = new Play())
 		{
 			ChapterTests.winLevel1(play);
+			SocialHandler social = GameManager.getGameManager().socialHandler;
 			play.logged();
 			play.run("button shareChaptersResult", "wait 0.1");
-			Assert.Contains("Share: Risky Rescue | Just passed level 1 in #riskyrescuegame ! | image 1280x720", play.logged());
+			Assert.Contains("Share: " + social.gameTitle + " | Just passed level 1 in " + social.hashtag + " ! | image 1280x720", play.logged());
 			play.run("button backToMainMenu", "wait 1", "button playEndless", "wait 1", "hold right 0.1", "wait 12");
 			play.run("button shareEndlessResult", "wait 0.1");
-			Assert.Contains("Share: Risky Rescue | Wow, just scored 0 in #riskyrescuegame ! | image 1280x720", play.logged());
+			Assert.Contains("Share: " + social.gameTitle + " | Wow, just scored 0 in " + social.hashtag + " ! | image 1280x720", play.logged());
 		}
 	}
 

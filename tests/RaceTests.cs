@@ -63,6 +63,15 @@ public class RaceTests : IDisposable
 		Assert.True(condition());
 	}
 
+	/// <summary>The player invites the rival, who takes the invitation from its inbox; both are asked.</summary>
+	void invitation()
+	{
+		play.run("button findOpponent");
+		until(() => rival.heard.Contains("invitation"));
+		rival.controller.startMatchFromInbox();
+		until(() => play.run().Contains("[Interruption] Message=\"     Rival"));
+	}
+
 	[Fact]
 	public void quickRaceCountsExchangesUpdatesAndCountsTheWin()
 	{
@@ -83,6 +92,18 @@ public class RaceTests : IDisposable
 		until(() => rival.heard.Contains("update 2"));
 		Assert.Contains("Winner=\"YOU WON!\"", won);
 		Assert.Equal(1, PlayerPrefs.GetInt("multiplayerWins"));
+		play.logged();
+		GameManager.getGameManager().showCurrentLeaderboard();
+		Assert.Contains("Game Center scores: race_time " + (long)(play.engine.getTimePlay() * 100), play.logged());
+		// The rival takes its last flags after the win: its title shows over the win panel and goes.
+		rival.controller.sendMyUpdate(2.5f, -2f, 1, ChopperState.FLY_LEFT, 1);
+		rival.controller.sendMyUpdate(2.5f, -2f, 1, ChopperState.FLY_LEFT, 2);
+		until(() => play.field<int>(play.engine, "opponentPoints") == 3);
+		Assert.Contains("[Title] Title=\"UPS...\" Hint=\"OPPONENT FINISHED\"", play.run());
+		string stays = play.run("wait 3.5");
+		Assert.DoesNotContain("[Title]", stays);
+		Assert.Contains("[EndMultiplayer] Winner=\"YOU WON!\" Time=\"TIME", stays);
+		Assert.Contains("<backFromMultiplayer>", stays);
 		play.run("button backFromMultiplayer", "wait 1");
 		until(() => rival.heard.Contains("left"));
 	}
@@ -90,10 +111,7 @@ public class RaceTests : IDisposable
 	[Fact]
 	public void anInvitationRefusedAPlayerLeavingAndAFailedMatch()
 	{
-		play.run("button findOpponent");
-		until(() => rival.heard.Contains("invitation"));
-		rival.controller.startMatchFromInbox();
-		until(() => play.run().Contains("[Interruption] Message=\"     Rival"));
+		invitation();
 		rival.controller.sendRefuseMessage();
 		until(() => play.run().Contains("[OpponentRefused]"));
 		Assert.Null(play.engine.currentChopper);
@@ -110,6 +128,20 @@ public class RaceTests : IDisposable
 		server.Stop();
 		play.run("button backFromMultiplayer", "wait 1", "button playMultiplayer");
 		until(() => play.run().Contains("[ConnectionProblem]"));
+	}
+
+	[Fact]
+	public void anInvitationConfirmedAndLeftUnansweredEndsAfterTheTimeout()
+	{
+		invitation();
+		play.run("button confirmMultiplayer");
+		until(() => rival.heard.Contains("confirmed"));
+		Assert.Contains("[WaitingForConfirmation]", play.run("wait 29"));
+		string log = play.logged();
+		play.run("wait 1.5");
+		until(() => (log += play.logged()).Contains("Left room confirmed"));
+		Assert.Contains("[OpponentRefused]", play.run());
+		Assert.Null(play.engine.currentChopper);
 	}
 
 	public void Dispose()
