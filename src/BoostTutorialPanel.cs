@@ -43,7 +43,7 @@ public class BoostTutorialPanel : MonoBehaviour
 
     protected float cycleStartTime;
 
-    protected bool animating = true;
+    protected bool animating;
 
     public UIPanel panel;
 
@@ -76,6 +76,7 @@ public class BoostTutorialPanel : MonoBehaviour
 
     public void hideTutorial()
     {
+        StopAllCoroutines();
         animating = false;
         shown = false;
         panel.Dismiss();

@@ -336,7 +336,7 @@ public class Chopper : MonoBehaviour {
 
 		playClip(dieClip[index]);
 		GameObject ex = (GameObject) Instantiate(explosionPrefab[index]);
-		ex.transform.position = transform.position + explosionDelta[index];
+		ex.transform.position = pos + explosionDelta[index];
 		if (index == 0 && blink) {
 			model.gameObject.SetActive(false);
 		}

@@ -48,15 +48,22 @@ public class DynamicSpawner : MonoBehaviour
 
 	protected float diffFactor = 1.0f;
 
+	protected float initialSpawnTimeout;
+
+	void Awake()
+	{
+		initialSpawnTimeout = spawnTimeout;
+	}
+
 	public void init(float difficultyModifier)
 	{
 		cleared = false;
 		currentContinueSpawning = continueSpawning;
 		diffFactor = difficultyModifier;
 
-		// The division acts on the serialized value, so repeated init calls on a pooled object
-		// keep shortening the timeout down to minTimeout. For example, 3 / 1.5 gives 2.
-		spawnTimeout /= diffFactor;
+		// The division acts on the serialized value kept at Awake, so repeated init calls on a
+		// pooled object each start from it. For example, 3 / 1.5 gives 2.
+		spawnTimeout = initialSpawnTimeout / diffFactor;
 		if (spawnTimeout < minTimeout)
 		{
 			spawnTimeout = minTimeout;
@@ -140,7 +147,7 @@ public class DynamicSpawner : MonoBehaviour
 			{
 				usePos = usePos + (destPosition.position - usePos) / 4;
 
-				usePos += Random.value * (destPosition.position - usePos) * 3/4;
+				usePos += Random.value * (destPosition.position - startPosition.position) * 3/4;
 			}
 			else
 			{
@@ -162,9 +169,9 @@ public class DynamicSpawner : MonoBehaviour
 
 	protected void handleMovingObjects()
 	{
-		// handleMove may remove an object from this list mid-loop, which makes the loop skip the
-		// next object for that frame.
-		for(int i = 0; i < objects.Count; i++)
+		// handleMove may remove an object from this list mid-loop, so the loop runs from the end
+		// and skips none.
+		for(int i = objects.Count - 1; i >= 0; i--)
 		{
 			objects[i].handleMove();
 		}

@@ -444,7 +444,7 @@ public class EndlessChopperLevel : ChopperLevel
 
         for(int i = 0; i < mountainsPrefabs.Length; i++)
         {
-            if (victimGenerated > mountainsPrefabs[i].minimalPointsToSpawn)
+            if (victimGenerated >= mountainsPrefabs[i].minimalPointsToSpawn)
             {
                 if (mountainsPrefabs[i].maximalPointsToSpawn == -1 || mountainsPrefabs[i].maximalPointsToSpawn > victimGenerated)
                 {

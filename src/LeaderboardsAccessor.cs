@@ -83,7 +83,7 @@ public class LeaderboardsAccessor
 			float sysv =6;
 			string operatingSystem = SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
 			    
-			float.TryParse(operatingSystem.Substring(0, 1), out sysv);
+			float.TryParse(operatingSystem.Split('.')[0], out sysv);
 			
 			Debug.Log("OS version: "+sysv);
 				if(sysv>=6)
@@ -108,7 +108,7 @@ public class LeaderboardsAccessor
 			float sysv =6;
 			string operatingSystem = SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
 			    
-			float.TryParse(operatingSystem.Substring(0, 1), out sysv);
+			float.TryParse(operatingSystem.Split('.')[0], out sysv);
 			
 			Debug.Log("OS version: "+sysv);
 				if(sysv>=6)
@@ -129,7 +129,7 @@ public class LeaderboardsAccessor
 			float sysv =6;
 			string operatingSystem = SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
 			    
-			float.TryParse(operatingSystem.Substring(0, 1), out sysv);
+			float.TryParse(operatingSystem.Split('.')[0], out sysv);
 			
 			Debug.Log("OS version: "+sysv);
 				if(sysv>=6)

@@ -29,7 +29,9 @@ public class ParticleSwitcher : ObjectSwitcher {
 			if(colliderObject != null) StartCoroutine(scheduledSwitchCollider());
 		}else{
 			particleSystem.Stop();
-			// The collider goes off at once when the effect stops.
+			// The collider goes off at once when the effect stops, and a pending switch-on is
+			// cancelled.
+			StopAllCoroutines();
 			if(colliderObject != null) colliderObject.SetActive(false);
 		}
 		

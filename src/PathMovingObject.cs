@@ -75,8 +75,8 @@ public class PathMovingObject : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Picks the next destination index and flips the sprite at listed points or at the ends of the
-	/// path.
+	/// Picks the next destination index and flips the sprite at listed points or, with
+	/// changeDirHorizontal, at the ends of the path.
 	/// </summary>
 	protected void changeDist() {
 		int size = bezier ? bezierPoints.Count : path.Length;
@@ -114,9 +114,11 @@ public class PathMovingObject : MonoBehaviour {
 						transform.localScale = new Vector3(-transform.localScale.x, transform.localScale.y, transform.localScale.z);
 					}
 				}
-			} else if (currentDestPointIndex + currentIndexModifier <= 0) {
+			} else if (currentDestPointIndex + currentIndexModifier < 0) {
 				currentIndexModifier *= -1;
-				transform.localScale = new Vector3(-transform.localScale.x, transform.localScale.y, transform.localScale.z);
+				if (changeDirHorizontal) {
+					transform.localScale = new Vector3(-transform.localScale.x, transform.localScale.y, transform.localScale.z);
+				}
 			}
 			currentDestPointIndex += currentIndexModifier;
 		}

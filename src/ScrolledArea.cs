@@ -70,6 +70,7 @@ public class ScrolledArea : MonoBehaviour {
 	protected virtual void init() {
 		panel = GetComponent<UIPanel>();
 		initialPos = scrolledObject.localPosition;
+		destPosition = initialPos;
 
 	}
 

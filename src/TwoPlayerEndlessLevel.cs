@@ -12,8 +12,8 @@ public class TwoPlayerEndlessLevel : EndlessChopperLevel {
 	protected int prevCollectedMountainIndex = -1;
 	
 	public void setPlayerOnLeft(bool flag, Chopper chop, GameEngine engine){
-		initLandings();
 		playerOnLeft = flag;
+		initLandings();
 		gameEngine = engine;
 		
 		// The pilots sit on opposite landings, so the level faces away from the local player.

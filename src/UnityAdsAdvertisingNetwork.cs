@@ -64,7 +64,7 @@ public class UnityAdsAdvertisingNetwork : AdvertisingNetwork
     protected void adsResult(ShowResult result)
     {
 		Debug.Log(result.ToString());	
-        if (this.videoCompleted != null)
+        if (result == ShowResult.Finished && this.videoCompleted != null)
         {
             this.videoCompleted(this.networkIndex);
         }

@@ -99,6 +99,15 @@ public class ChapterTests
 			string level2 = play.run("button level2", "wait 1.5");
 			Assert.Contains("Title=\"HIGHER GROUND\"", level2);
 			Assert.Equal(1, GameManager.getGameManager().getCurrentLevelIndex());
+
+			// Steam that stops within the collider's 0.5 s delay leaves no collider behind.
+			ParticleSwitcher vent = Object.FindObjectsOfType<ParticleSwitcher>()[0];
+			vent.switchTimeout = 0.3f;
+			for (int i = 0; i < 240; i++)
+			{
+				play.driver.frame();
+				Assert.False(vent.colliderObject.activeSelf && !vent.particleSystem.enableEmission);
+			}
 		}
 	}
 
@@ -133,7 +142,15 @@ public class ChapterTests
 			Assert.Contains("[Tutorial]", startLevel1(play));
 			Assert.DoesNotContain("[Tutorial]", play.run("hold right 0.2"));
 			play.run("hold right 1.6", "wait 3", "button playNext", "wait 3");
-			string level2 = play.run("button level2", "wait 1.5");
+			play.run("button level2");
+			for (int i = 0; i < 120 && !play.run().Contains("[BoostTutorial]"); i++)
+			{
+				play.driver.frame();
+			}
+			// The hands keep their first images until the cycle starts half a second after the panel
+			// comes in.
+			Assert.Contains("[BoostTutorial] LeftHand:on RightHand:on", play.run("wait 0.3"));
+			string level2 = play.run("wait 1.2");
 			Assert.Contains("[BoostTutorial]", level2);
 			Assert.DoesNotContain("[Tutorial]", level2);
 			Assert.DoesNotContain("[BoostTutorial]", play.run("hold right 0.2"));

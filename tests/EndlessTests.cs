@@ -11,6 +11,11 @@ public class EndlessTests
 		using (var play = new Play())
 		{
 			UnityEngine.Random.seed = 7;
+			// A threshold of 0 points lets a mountain spawn from the start, as -1 does.
+			foreach (DynamicMountain prefab in GameManager.getGameManager().endlessLevel.GetComponent<EndlessChopperLevel>().mountainsPrefabs)
+			{
+				prefab.minimalPointsToSpawn = 0;
+			}
 			play.run("button playEndless", "wait 1", "hold right 0.1");
 			float firstTop = mountains().Max(m => m.transform.position.y);
 			var speeds = new List<float>();

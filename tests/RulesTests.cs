@@ -92,6 +92,23 @@ public class RulesTests
 	}
 
 	[Fact]
+	public void aPathWithoutLoopGoesBackAndForthThroughEveryPoint()
+	{
+		EngineHost.Reset(null);
+		var mover = make<PathMovingObject>();
+		mover.loop = false;
+		mover.path = new[] { 0, 1, 2 }.Select(x => { var p = new GameObject("Point"); p.transform.position = new Vector3(x, 0, 0); return p.transform; }).ToArray();
+		var xs = new List<float>();
+		for (int i = 0; i < 60; i++)
+		{
+			EngineHost.Frame(0.1f);
+			xs.Add(mover.transform.position.x);
+		}
+		// From point 0 to 2 and back at one unit a second: it comes home to point 0.
+		Assert.True(xs.Skip(20).Min() < 0.2f);
+	}
+
+	[Fact]
 	public void inputHandlersSplitTheScreenInHalvesAndReadTheirKeys()
 	{
 		EngineHost.Reset(null);

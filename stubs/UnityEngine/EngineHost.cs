@@ -176,6 +176,15 @@ namespace UnityEngine
 			return c;
 		}
 
+		/// <summary>A stopped coroutine loses its owner, so the next step drops it.</summary>
+		internal static void stopCoroutines(MonoBehaviour owner)
+		{
+			foreach (Coroutine c in coroutines.Where(c => c.owner == owner))
+			{
+				c.owner = null;
+			}
+		}
+
 		static void step(Coroutine c)
 		{
 			coroutines.Remove(c);

@@ -263,6 +263,11 @@ namespace UnityEngine
 		{
 			return EngineHost.startCoroutine(this, routine);
 		}
+
+		public void StopAllCoroutines()
+		{
+			EngineHost.stopCoroutines(this);
+		}
 	}
 
 	public sealed class Coroutine
