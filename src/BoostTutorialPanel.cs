@@ -57,7 +57,7 @@ public class BoostTutorialPanel : MonoBehaviour
     {
         panel.BringIn();
         shown = true;
-        boost.gameObject.SetActive(value: false);
+        boost.gameObject.SetActive(false);
         // Hands start cycling half a second after the panel comes in.
         StartCoroutine(scheduledStartMove(0.5f));
     }

@@ -397,7 +397,7 @@ public class Chopper : MonoBehaviour {
 		speedZeroed = false;
 		grounded = false;
 		// Smoke shows only when a single life is left.
-		switchSmoke(true && lives == 1);
+		switchSmoke(lives == 1);
 		transform.parent = null;
 		transform.localScale = new Vector3(1, 1, 1);
 		setModelScale(dir);
@@ -440,7 +440,7 @@ public class Chopper : MonoBehaviour {
 			return;
 		}
 		grounded = false;
-		switchSmoke(true && lives == 1);
+		switchSmoke(lives == 1);
 		setModelScale(dir);
 		float speed = currentSpeed;
 		bool changedBoost = false;
@@ -553,7 +553,7 @@ public class Chopper : MonoBehaviour {
 		currentState = state;
 		// Depends on the ChopperState ordering: every value below FLY_RIGHT is taken as facing
 		// left.
-		if ((int) currentState < (int) ChopperState.FLY_RIGHT) {
+		if (currentState < ChopperState.FLY_RIGHT) {
 			setModelScale(Direction.LEFT);
 		}
 		else {

@@ -94,12 +94,12 @@ public class ChopperCircle : MonoBehaviour
         {
             if (circleDisabled.activeInHierarchy)
             {
-                circleDisabled.SetActive(value: false);
+                circleDisabled.SetActive(false);
             }
         }
         else if (!circleDisabled.activeInHierarchy)
         {
-            circleDisabled.SetActive(value: true);
+            circleDisabled.SetActive(true);
         }
     }
 }

@@ -77,7 +77,7 @@ public class DecorationsGenerator : MountainSpawner, MountainContainer
 
 	protected void spawnNewPrefab(float y)
 	{
-		GameObject item = (GameObject)PoolManager.Spawn(getPrefab());
+		GameObject item = PoolManager.Spawn(getPrefab());
 		DynamicMountain dyn = item.GetComponent<DynamicMountain>();
 
 

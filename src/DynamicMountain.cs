@@ -164,7 +164,7 @@ public class DynamicMountain : MonoBehaviour {
             for(int i = 0; i < num; i++)
             {
                 int rand = (int)(Random.value * copyVictims.Count);
-                GameObject vict = (GameObject)PoolManager.Spawn(copyVictims[rand]);
+                GameObject vict = PoolManager.Spawn(copyVictims[rand]);
                 if (copyVictims.Count > 0)
                 {
                     copyVictims.RemoveAt(rand);

@@ -132,7 +132,7 @@ public class DynamicSpawner : MonoBehaviour
 	public void spawnNewItem()
 	{
 		int rand = (int)(Random.value * movingObjectPrefabs.Length);
-		GameObject item = (GameObject)PoolManager.Spawn(movingObjectPrefabs[rand]);
+		GameObject item = PoolManager.Spawn(movingObjectPrefabs[rand]);
 
 		item.transform.parent = itemsParent;
 

@@ -314,7 +314,7 @@ public class EndlessChopperLevel : ChopperLevel
 
         newYPos += diffHeight;
 
-        GameObject obstacle = (GameObject)PoolManager.Spawn(prefabUse.gameObject);
+        GameObject obstacle = PoolManager.Spawn(prefabUse.gameObject);
         DynamicMountain dyn = obstacle.GetComponent<DynamicMountain>();
 
         if(dyn.hasPredefinedXPos)
@@ -526,7 +526,7 @@ public class EndlessChopperLevel : ChopperLevel
         }
 
 
-        gameEngine.cameraMoving.setSpeed((currentCameraSpeed));
+        gameEngine.cameraMoving.setSpeed(currentCameraSpeed);
         // Water follows the same speed as the camera.
         water.setSpeed(currentCameraSpeed);
     }

@@ -43,8 +43,8 @@ public class GameEngine : MonoBehaviour, MPUpdateListener
 	protected bool dontGoTOMainMenu;
 	protected bool waiting;
 	public Transform mainMenuChopper;
-	public ObscuredString iosMultiplayerLeaderboard = (ObscuredString)string.Empty;
-	public ObscuredString androidMultiplayerLeaderboard = (ObscuredString)string.Empty;
+	public ObscuredString iosMultiplayerLeaderboard = string.Empty;
+	public ObscuredString androidMultiplayerLeaderboard = string.Empty;
 	protected bool hostingGame = true;
 	protected Direction[] firstPressed = new Direction[]{Direction.NONE, Direction.NONE};
 	protected float confirmationTimeout = 30f;

@@ -54,7 +54,7 @@ public class LevelsToSelect : ScrolledArea {
 
 
 	protected void setScale() {
-		var aspectRatio = (float)Screen.width / (float)Screen.height;
+		var aspectRatio = (float)Screen.width / Screen.height;
 		Debug.Log("Aspect: " + aspectRatio);
 		// Scale grows with aspect ratio; at 16:9 it is (16/9) * (16/9), about 3.16.
 		var scale = (16.0f / 9.0f) * aspectRatio;
