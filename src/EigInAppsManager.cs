@@ -103,8 +103,6 @@ public class EigInAppsManager : MonoBehaviour
 
     protected int getIndexForProduct(InAppProduct product)
     {
-        int ret = 0;
-        
         string[] ida = this.getProductsIdentifiers();
         string tff = ida[(int)product];
         
@@ -118,7 +116,7 @@ public class EigInAppsManager : MonoBehaviour
             }
         }
         
-        return ret;
+        return 0;
     }
     
 	/// <summary>

@@ -302,9 +302,7 @@ public class EndlessChopperLevel : ChopperLevel
             }
         }
 
-        float diffHeight = 0;
-
-        diffHeight = prefabUse.getSpawnDifference();
+        float diffHeight = prefabUse.getSpawnDifference();
 
         // The first mountain offsets by basePoint rather than bottomPoint.
         if (dynamicMountains.Count == 0)
@@ -388,8 +386,7 @@ public class EndlessChopperLevel : ChopperLevel
             {
                 if (specialsEmitters[i].useAsDynamicMountain())
                 {
-                    DynamicMountain ret = specialsEmitters[i].getDynamicMountainPrefab();
-                    return ret;
+                    return specialsEmitters[i].getDynamicMountainPrefab();
                 }
                 else
                 {

@@ -536,8 +536,7 @@ public class GameEngine : MonoBehaviour, MPUpdateListener
 	{		
 		if (currentLevel.cameraFollow && currentChopper != null)
 		{
-			Chopper toFollow = currentChopper;
-			cameraFollow.follow (toFollow.transform.position, currentLevel.maxFollowHeight);
+			cameraFollow.follow (currentChopper.transform.position, currentLevel.maxFollowHeight);
 		}
 	}
 	

@@ -28,8 +28,7 @@ public class RocketSpawner : SpecialObstacleEmiter {
 	
 	protected float getDifficultyFactor(int points){
 		// Grows 1% per unit. With 11 mountains this gives 1.11, and with 22 it gives 1.22.
-		float difficulty = 1f+points/100f;
-		return difficulty;
+		return 1f+points/100f;
 	}
 	
 	public override bool shouldUseObstacleEmitter (int points, int mountainsGenerated, float playTime)

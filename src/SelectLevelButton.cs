@@ -48,7 +48,6 @@ public class SelectLevelButton : MonoBehaviour {
 	/// Hides each earned star and brings it back in 0.2 s steps from time, e.g. 0.5, 0.7, 0.9.
 	/// </summary>
 	public void animateStars(float time) {
-		var currentEnabled = 0;
 		var currTime = time;
 		var subTime = 0.2f;
 		for (int j = 0; j < stars.Length; j++) {
