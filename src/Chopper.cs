@@ -44,7 +44,7 @@ public class Chopper : MonoBehaviour {
 
 	protected bool died = false;
 
-	protected ChopperLevel gameEngine;
+	protected ChopperLevel level;
 
 	// FINISH VARS START
 	protected bool finished = false;
@@ -103,7 +103,7 @@ public class Chopper : MonoBehaviour {
 	protected float sign;
 	protected float sinkRotateSpeed = 90;
 	protected float sinkingTime = 5;
-	protected float startCollectingTime;
+	protected float sinkElapsedTime;
 	
 	public ParticleSystem smokeEmitter;
 
@@ -117,14 +117,13 @@ public class Chopper : MonoBehaviour {
 
 	/// <summary>
 	/// Water crash animation: sinks and spins for sinkingTime seconds, then stops where it is.
-	/// startCollectingTime is reused here as the elapsed sink time.
 	/// </summary>
 	protected void handleSinking () {
 		if (sinking) {
-			startCollectingTime +=Time.deltaTime;
+			sinkElapsedTime +=Time.deltaTime;
 			transform.position -= Vector3.up * Time.deltaTime * sinkSpeed;
 			transform.Rotate(0,0, Time.deltaTime * sinkRotateSpeed * sign);
-			if (startCollectingTime >= sinkingTime) {
+			if (sinkElapsedTime >= sinkingTime) {
 				sinking = false;
 			}
 
@@ -256,8 +255,8 @@ public class Chopper : MonoBehaviour {
 	}
 
 	public void init (ChopperLevel lev) {
-		this.gameEngine = lev;
-		if (gameEngine == null) {
+		level = lev;
+		if (level == null) {
 			Debug.Log("Null gameEngine.....");
 		}
 		else {
@@ -298,7 +297,7 @@ public class Chopper : MonoBehaviour {
 		lastBlinkTime =  Time.time;
 		currentState = ChopperState.RESPAWNING;
 		if (!isAIMoved) {
-			gameEngine.notifyChopperStateChanged(this, currentState, currentSpeed);
+			level.notifyChopperStateChanged(this, currentState, currentSpeed);
 		}
 	}
 
@@ -344,7 +343,7 @@ public class Chopper : MonoBehaviour {
 			// Random spin direction and strength, with a magnitude between 0.5 and 1.5 in either
 			// direction.
 			sign = (Random.value > 0.5f) ? (0.5f + Random.value) : (-0.5f - Random.value);
-			startCollectingTime = 0;
+			sinkElapsedTime = 0;
 			sinking = true;
 
 			// Turns off the collider so the sinking wreck raises no more collisions.
@@ -375,7 +374,7 @@ public class Chopper : MonoBehaviour {
 		Debug.Log("CALLING DIED " + Time.time);
 
 		if (notifyEngine) {
-			gameEngine.onPlayerDied(this);
+			level.onPlayerDied(this);
 		}
 
 		if (showExplosion) {
@@ -420,12 +419,12 @@ public class Chopper : MonoBehaviour {
 				currentState = ChopperState.LANDED_RIGHT;
 			}
 			if (prevState != currentState) {
-				if (gameEngine == null) {
+				if (level == null) {
 					Debug.Log("Null gameEngine");
 				}
 				
 				if (!isAIMoved)
-				gameEngine.notifyChopperStateChanged(this, currentState, currentSpeed);
+				level.notifyChopperStateChanged(this, currentState, currentSpeed);
 			}
 		}
 	}
@@ -473,7 +472,7 @@ public class Chopper : MonoBehaviour {
 
 		if (prevState != currentState || changedBoost) {
 			// Reports the effective speed including boost, not currentSpeed.
-			gameEngine.notifyChopperStateChanged(this, currentState, speed);
+			level.notifyChopperStateChanged(this, currentState, speed);
 		}
 	}
 
@@ -534,9 +533,9 @@ public class Chopper : MonoBehaviour {
 				grounded = true;
 				switchSmoke(false);
 				currentSpeed = 1;
-				if (gameEngine != null) {
+				if (level != null) {
 					transform.parent = colis.collider.gameObject.transform;
-					if (gameEngine.handleLanded(colis.collider.gameObject.GetComponent<Landing>())) {
+					if (level.handleLanded(colis.collider.gameObject.GetComponent<Landing>())) {
 						handleFinalLanded();
 					}
 				}
@@ -626,9 +625,9 @@ public class Chopper : MonoBehaviour {
 		if (v != null && v.canBeCollected(this)) {
 			v.setCollected(this);
 			if (v.getMountain() != null) {
-				gameEngine.notifyCollectedFromMountain(this, v.getMountain());
+				level.notifyCollectedFromMountain(this, v.getMountain());
 			}
-			gameEngine.changePoints(this, v.points);
+			level.changePoints(this, v.points);
 
 		}
 	}
@@ -664,7 +663,7 @@ public class Chopper : MonoBehaviour {
 			}
 			currentSpeed += Time.deltaTime * speedChangeDeltaFall;
 			if (prevState != currentState) {
-				gameEngine.notifyChopperStateChanged(this, currentState, currentSpeed);
+				level.notifyChopperStateChanged(this, currentState, currentSpeed);
 			}
 		}
 		applyPitch();

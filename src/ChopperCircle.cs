@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using UnityEngine;
 
@@ -20,7 +19,7 @@ public class ChopperCircle : MonoBehaviour
     {
         gameEngine = GameEngine.getInstance();
         setActive(gameEngine.isChopperUnlocked(chopperIndex));
-        pan = base.GetComponent<UIPanel>();
+        pan = GetComponent<UIPanel>();
     }
 
     public void buyChopper()
@@ -30,19 +29,19 @@ public class ChopperCircle : MonoBehaviour
         {
             // Random offset within radius 0.3 on the plane, pulled 0.1 toward the camera, so
             // bought effects do not stack exactly.
-            Vector2 vector = UnityEngine.Random.insideUnitCircle * 0.3f;
-            Vector3 vector2 = new Vector3(vector.x, vector.y, -0.1f);
+            Vector2 circleOffset = Random.insideUnitCircle * 0.3f;
+            Vector3 effectOffset = new Vector3(circleOffset.x, circleOffset.y, -0.1f);
             gameEngine.performBuyChopper(chopperIndex);
             // Social-unlocked vehicles wait 2 seconds before the bought effect and the unlocked
             // look.
             if (!unlockedByFacebook)
             {
-                gameEngine.playBought(base.transform.position + vector2);
+                gameEngine.playBought(transform.position + effectOffset);
                 setActive(gameEngine.isChopperUnlocked(chopperIndex));
             }
             else
             {
-                StartCoroutine(scheduledShow(2f, base.transform.position + vector2));
+                StartCoroutine(scheduledShow(2f, transform.position + effectOffset));
             }
         }
         else

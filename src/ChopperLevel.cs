@@ -83,7 +83,7 @@ public class ChopperLevel : MonoBehaviour, MountainContainer {
 		currentSpecialEmitters = new List<SpecialObstacleEmiter>();
 
 		if (deathArea != null) {
-			deathArea.initGameEngine(this);
+			deathArea.initLevel(this);
 		}
 
 		dynamicMountains = new List<DynamicMountain>();

@@ -6,11 +6,11 @@ using UnityEngine;
 /// </summary>
 public class DeathArea : MonoBehaviour
 {
-	protected ChopperLevel gameEngine;
+	protected ChopperLevel level;
 
-	public void initGameEngine(ChopperLevel game)
+	public void initLevel(ChopperLevel lev)
 	{
-		gameEngine = game;
+		level = lev;
 	}
 
 	private void OnTriggerEnter2D(Collider2D collid)
@@ -25,7 +25,7 @@ public class DeathArea : MonoBehaviour
 			// The victim is marked dead before the level is told about the loss.
 			victim.handleDied();
 
-			gameEngine.handleLostVictim();
+			level.handleLostVictim();
 		}
 	}
 

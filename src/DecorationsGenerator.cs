@@ -12,7 +12,7 @@ public class DecorationsGenerator : MountainSpawner, MountainContainer
 
 	protected List<DynamicMountain> decorations;
 
-	protected ChopperLevel gameEngine;
+	protected ChopperLevel level;
 	public Direction direction;
 	public Transform initialSpawnPos;
 	public float minDecorationYDiff = 5.0f;
@@ -23,7 +23,7 @@ public class DecorationsGenerator : MountainSpawner, MountainContainer
 	public void init(ChopperLevel endlessLevel)
 	{
 		decorations = new List<DynamicMountain>();
-		gameEngine = endlessLevel;
+		level = endlessLevel;
 		spawnInitial();
 	}
 
@@ -93,7 +93,7 @@ public class DecorationsGenerator : MountainSpawner, MountainContainer
 		}
 
 		item.transform.position = new Vector3(usePos, y, transform.position.z);
-		dyn.init(gameEngine, this);
+		dyn.init(level, this);
 		decorations.Add(dyn);
 
 		// The items parent is set after init, because init chooses the active spawner that

@@ -103,12 +103,12 @@ public class EigInAppsManager : MonoBehaviour
 
     protected int getIndexForProduct(InAppProduct product)
     {
-        string[] ida = this.getProductsIdentifiers();
-        string tff = ida[(int)product];
+        string[] identifiers = this.getProductsIdentifiers();
+        string identifier = identifiers[(int)product];
         
         for(int i=0;i<this.downloadedProducts.Count;i++)
         {
-            if(this.downloadedProducts[i].identifier == tff)
+            if(this.downloadedProducts[i].identifier == identifier)
             {
                 Debug.Log("Found index: "+i+" product: "+this.downloadedProducts[i].identifier);
 

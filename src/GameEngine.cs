@@ -349,10 +349,10 @@ public class GameEngine : MonoBehaviour, MPUpdateListener
 	{
 		hideSettings ();
 		guiController.hideRemoveAds ("OPERATION IN PROGRESS...", false);
-		gameManager.restoreTransactions (restoreS, onRemoveAdsSuccess, onNotToRestore, onRemoveAdsFailed);
+		gameManager.restoreTransactions (onRestoreSuccess, onRemoveAdsSuccess, onNotToRestore, onRemoveAdsFailed);
 	}
 
-	public void restoreS()
+	public void onRestoreSuccess()
 	{		                        
 		guiController.hideRemoveAds ("RESTORE DONE", false);
 	}
@@ -1479,13 +1479,14 @@ public class GameEngine : MonoBehaviour, MPUpdateListener
 			timePlay += Time.deltaTime;		
 		}
         // Turns seconds into a whole-second part and a hundredths part for the timer label.
-        // Example: timePlay 12.345 gives timeS 1234.5, sInt 12 and mnt 34, shown as "12" and "34".
+        // Example: timePlay 12.345 gives totalHundredths 1234.5, seconds 12 and hundredths 34,
+        // shown as "12" and "34".
         // A hundredths value under 10 gets a leading zero so 12.05 reads "05" and not "5".
-        float timeS = ((float)timePlay) * 100;
-        int sInt = (int)(timeS / 100);
-        int mnt = (int) (timeS - 100 * sInt);
-		string mnts = (mnt < 10) ? "0" + mnt : string.Empty + mnt;        
-        guiController.setTimeLabel(sInt.ToString(), mnts);
+        float totalHundredths = ((float)timePlay) * 100;
+        int seconds = (int)(totalHundredths / 100);
+        int hundredths = (int) (totalHundredths - 100 * seconds);
+		string hundredthsText = (hundredths < 10) ? "0" + hundredths : string.Empty + hundredths;        
+        guiController.setTimeLabel(seconds.ToString(), hundredthsText);
     }
 
     protected void playClip(AudioClip clp)
@@ -1546,14 +1547,13 @@ public class GameEngine : MonoBehaviour, MPUpdateListener
 
 	protected string formatTime(float val)
 	{
-		// Output is seconds and hundredths, not minutes: 65.07 becomes "65:07" because sInt is
+		// Output is seconds and hundredths, not minutes: 65.07 becomes "65:07" because seconds is
 		// never split into minutes. The ":0" branch pads hundredths under 10.
-		float timeS = val * 100;
-		int sInt = (int)(timeS / 100);
-		int m = sInt;
-		int mnt = (int) (timeS - 100 * sInt);
-		string mins = mnt < 10 ? ":0" : ":";
-		return m + mins + mnt;
+		float totalHundredths = val * 100;
+		int seconds = (int)(totalHundredths / 100);
+		int hundredths = (int) (totalHundredths - 100 * seconds);
+		string separator = hundredths < 10 ? ":0" : ":";
+		return seconds + separator + hundredths;
 	}
 	
 	protected void resetTime()

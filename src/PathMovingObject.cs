@@ -152,14 +152,14 @@ public class PathMovingObject : MonoBehaviour {
 		// switch to Bezier mode has no points.
 		if (automatic) {
 			if (bezier) {
-				BezierPath path = new BezierPath();
+				BezierPath bezierPath = new BezierPath();
 				var list = new List<Vector3>();
-				for (int i = 0; i < this.path.Length; i++) {
-					list.Add(this.path[i].position);
+				for (int i = 0; i < path.Length; i++) {
+					list.Add(path[i].position);
 				}
 				// 0.35 is the curve interpolation scale passed to BezierPath.
-				path.Interpolate(list, scale);//scale = 0.35f
-				bezierPoints = path.GetDrawingPoints2();
+				bezierPath.Interpolate(list, scale);//scale = 0.35f
+				bezierPoints = bezierPath.GetDrawingPoints2();
 				Debug.Log("Has bezier points: " + bezierPoints.Count);
 			}
 			prevDestPointIndex = 0;
