@@ -1707,9 +1707,8 @@ public class GameEngine : MonoBehaviour, MPUpdateListener
 	
 	protected void handleWaitForConfirmation()
 	{
-		// Uses a fixed 30 seconds; the confirmationTimeout field is not read here.
 		// Update calls it in every state, as the question and the waiting screen pause the game.
-		if (waitingForConfirmation && (Time.time - waitingForConfirmationStart > 30f))
+		if (waitingForConfirmation && (Time.time - waitingForConfirmationStart > confirmationTimeout))
 		{
 			waitingForConfirmation = false;
 			dontGoTOMainMenu = true;
