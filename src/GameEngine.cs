@@ -73,8 +73,6 @@ public class GameEngine : MonoBehaviour, MPUpdateListener
 	public GameObject coinsPrefab;	
 	protected float tutorialShownTime = 2;
 	
-	public GameEngine(){}
-
 	private void Awake()
 	{
 		instance = this;
